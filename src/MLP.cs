@@ -288,14 +288,14 @@ namespace Multilayer_NN_lib
             {
                 for (int j = 0; j < _layers[i].NumberOfNeurons; j++)
                 {
-                    int Y = 7 * MaxNumber / 2 - _layers[i].NumberOfNeurons / 2 * 7 + (j * 7 + 5);
+                    int Y = 7 * MaxNumber / 2 - _layers[i].NumberOfNeurons * 7 / 2 + (j * 7 + 1);
                     int X = 7 * MaxNumber / (_layers.Length + 1);
                     if (i < _layers.Length - 1)
                         for (int k = 0; k < _layers[i + 1].NumberOfNeurons; k++)
                         {
                             if (_layers[i + 1][k].isConnected(_layers[i][j]))
                             {
-                                int Y1 = 7 * MaxNumber / 2 - _layers[i + 1].NumberOfNeurons / 2 * 7 + (k * 7 + 5);
+                                int Y1 = 7 * MaxNumber / 2 - _layers[i + 1].NumberOfNeurons * 7 / 2 + (k * 7 + 1);
                                 g.DrawLine(new Pen(new SolidBrush(Color.Black)), new Point(i * X + X + 2, Y + 2), new Point((i + 1) * X + X + 2, Y1 + 2));
                             }
                         }
