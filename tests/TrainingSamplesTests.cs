@@ -79,7 +79,7 @@ namespace Tests
                 passes.Add(ts.Cast<Sample>().Select(s => s.Features[0]).ToArray());
             foreach (double[] pass in passes)
                 Assert.Equal(new double[] { 1, 2, 3, 4, 5, 6, 7, 8 }, pass.OrderBy(v => v));
-            Assert.True(passes.Skip(1).Any(pass => !pass.SequenceEqual(passes[0])));
+            Assert.Contains(passes.Skip(1), pass => !pass.SequenceEqual(passes[0]));
         }
     }
 }
