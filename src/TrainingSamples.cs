@@ -45,9 +45,8 @@ namespace Multilayer_NN_lib
                         string[] tempValues = buffer.Split(' ');
                         if (tempValues.Length < Columns)
                             throw new Exception("Size of Column is greater than that of actual data");
-                        // A line with more than Columns values writes into the next row's slots or
-                        // throws IndexOutOfRangeException.
-                        for (int i = 0; i < tempValues.Length; i++)
+                        // Values past Columns are ignored.
+                        for (int i = 0; i < Columns; i++)
                             features[i + r * Columns] = double.Parse(tempValues[i]);
                         r++;
                         if (r >= Rows)

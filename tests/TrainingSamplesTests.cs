@@ -26,9 +26,9 @@ namespace Tests
         }
 
         [Fact]
-        public void LoadSamples_GroupsRowsSkipsBlankLinesAndDropsAnUnfinishedSample()
+        public void LoadSamples_GroupsRowsSkipsBlankLinesAndExtraValuesAndDropsAnUnfinishedSample()
         {
-            TrainingSamples ts = Load("1 2\n3 4\n\n5 6\n7 8\n9 10\n", 2, 2);
+            TrainingSamples ts = Load("1 2\n3 4 99\n\n5 6\n7 8\n9 10\n", 2, 2);
             Assert.Equal(2, ts.NumberOfSamples);
             Assert.Equal(new double[] { 1, 2, 3, 4 }, ts[0].Features);
             Assert.Equal(new double[] { 5, 6, 7, 8 }, ts[1].Features);
