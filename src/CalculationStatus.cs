@@ -1,7 +1,7 @@
 namespace Multilayer_NN_lib
 {
     /// <summary>
-    /// Completed, Cancelled and CompletedDrawing are the states from which training may start.
+    /// Completed, Cancelled and CompletedDrawing are the states from which training or drawing may start.
     /// </summary>
     public enum CalculationStatus
     {

@@ -56,16 +56,21 @@ namespace Multilayer_NN_lib
             }
         }
         /// <summary>
-        /// Unlike training, drawing starts regardless of the current state.
+        /// Like training, drawing starts only from a finished state.
         /// </summary>
         public void StartDrawing()
         {
             lock (this)
             {
-                DrawDelegate del = new DrawDelegate(Draw);
-                del.BeginInvoke(new AsyncCallback(this.EndDrawing), del);
-                _calcState = CalculationStatus.Drawing;
-                FireStatusChangedEvent(_calcState);
+                if (_calcState == CalculationStatus.Completed ||
+                    _calcState == CalculationStatus.Cancelled ||
+                    _calcState == CalculationStatus.CompletedDrawing)
+                {
+                    DrawDelegate del = new DrawDelegate(Draw);
+                    del.BeginInvoke(new AsyncCallback(this.EndDrawing), del);
+                    _calcState = CalculationStatus.Drawing;
+                    FireStatusChangedEvent(_calcState);
+                }
             }
         }
         public void StopTraining()

@@ -87,6 +87,7 @@ namespace Tests
             {
                 mlp.StartOnlineTraining(2, -1, Samples());
                 mlp.StartOnlineTraining(2, -1, Samples());
+                mlp.StartDrawing();
             }
             WaitForEnd();
             Assert.Equal("Calculating Completed", string.Join(" ", statuses));
