@@ -103,11 +103,14 @@ namespace Multilayer_NN_lib
             try
             {
                 DrawDelegate del = (DrawDelegate)ar.AsyncState;
-                del.EndInvoke(ar);
+                bool failed = false;
+                try { del.EndInvoke(ar); }
+                catch { failed = true; }
                 lock (this)
                 {
-                    // A pending cancel becomes Cancelled even if the work ran to its end.
-                    if (_calcState == CalculationStatus.CancelPending)
+                    // A pending cancel becomes Cancelled even if the work ran to its end; work that
+                    // threw ends as Cancelled too.
+                    if (failed || _calcState == CalculationStatus.CancelPending)
                         _calcState = CalculationStatus.Cancelled;
                     else
                         _calcState = CalculationStatus.CompletedDrawing;
@@ -121,10 +124,12 @@ namespace Multilayer_NN_lib
             try
             {
                 CalculationDelegate del = (CalculationDelegate)ar.AsyncState;
-                del.EndInvoke(ar);
+                bool failed = false;
+                try { del.EndInvoke(ar); }
+                catch { failed = true; }
                 lock (this)
                 {
-                    if (_calcState == CalculationStatus.CancelPending)
+                    if (failed || _calcState == CalculationStatus.CancelPending)
                         _calcState = CalculationStatus.Cancelled;
                     else
                         _calcState = CalculationStatus.Completed;

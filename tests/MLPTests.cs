@@ -46,7 +46,7 @@ namespace Tests
         }
         void WaitForEnd()
         {
-            // A worker that throws leaves the status at Calculating, so every wait has a limit.
+            // Every wait has a limit, so a run that never ends fails the test.
             Assert.True(ended.WaitOne(TimeSpan.FromSeconds(60)), "no final status");
         }
 
@@ -91,6 +91,18 @@ namespace Tests
             }
             WaitForEnd();
             Assert.Equal("Calculating Completed", string.Join(" ", statuses));
+        }
+
+        [Fact]
+        public void Training_ThatThrowsEndsInCancelled()
+        {
+            TrainingSamples ts = new TrainingSamples();
+            ts.LoadSamples(TrainingSamplesTests.WriteFile("1\n2\n"), 1, 1);
+            // The second sample has no desired row, so the worker throws.
+            ts.LoadDesired(TrainingSamplesTests.WriteFile("a\n1\n"));
+            Network(1, 1).StartOnlineTraining(1, -1, ts);
+            WaitForEnd();
+            Assert.Equal("Calculating Cancelled", string.Join(" ", statuses));
         }
 
         [Fact]
