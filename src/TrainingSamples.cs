@@ -42,7 +42,7 @@ namespace Multilayer_NN_lib
                     string buffer = sr.ReadLine();
                     if (buffer != "")
                     {
-                        string[] tempValues = buffer.Split(' ');
+                        string[] tempValues = buffer.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                         if (tempValues.Length < Columns)
                             throw new Exception("Size of Column is greater than that of actual data");
                         // Values past Columns are ignored.
@@ -98,13 +98,13 @@ namespace Multilayer_NN_lib
                 string buffer = sr.ReadLine();
                 // Class names are static, so loading a second set replaces them for every
                 // instance.
-                Desired._allNames = buffer.Split(' ');
+                Desired._allNames = buffer.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                 while(!sr.EndOfStream)
                 {
                     buffer = sr.ReadLine();
                     if (buffer != "")
                     {
-                        _allSamples[i].Desired = new Desired(buffer.Split(' '));
+                        _allSamples[i].Desired = new Desired(buffer.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries));
                         i++;
                     }
                 }

@@ -28,7 +28,7 @@ namespace Tests
         [Fact]
         public void LoadSamples_GroupsRowsSkipsBlankLinesAndExtraValuesAndDropsAnUnfinishedSample()
         {
-            TrainingSamples ts = Load("1 2\n3 4 99\n\n5 6\n7 8\n9 10\n", 2, 2);
+            TrainingSamples ts = Load("1  2 \n3 4 99\n\n5 6\n7 8\n9 10\n", 2, 2);
             Assert.Equal(2, ts.NumberOfSamples);
             Assert.Equal(new double[] { 1, 2, 3, 4 }, ts[0].Features);
             Assert.Equal(new double[] { 5, 6, 7, 8 }, ts[1].Features);
@@ -45,7 +45,7 @@ namespace Tests
         public void LoadDesired_GivesNamesAndTheFirstMarkedClassOnly()
         {
             TrainingSamples ts = Load("1\n2\n", 1, 1);
-            ts.LoadDesired(WriteFile("a b c\n0 1 1\n\n1 0 0\n"));
+            ts.LoadDesired(WriteFile("a b c \n0  1 1\n\n1 0 0\n"));
             Assert.Equal(3, ts.NumberOfDesiredResponses);
             Assert.Equal(1, ts[0].Desired.i);
             Assert.Equal("b", ts[0].Desired.Name);
