@@ -113,10 +113,10 @@ namespace Multilayer_NN_lib
         }
         public System.Collections.IEnumerator GetEnumerator()
         {
-            // Keys come from random numbers; a repeated key makes Add throw ArgumentException.
-            Dictionary<int, Sample> tempSamples = new Dictionary<int, Sample>();
+            // Keys come from random numbers and may repeat, so they are kept as a list of pairs.
+            List<KeyValuePair<int, Sample>> tempSamples = new List<KeyValuePair<int, Sample>>();
             for (int i = 0; i < _allSamples.Count; i++)
-                tempSamples.Add(_random.Next(), _allSamples[i]);
+                tempSamples.Add(new KeyValuePair<int, Sample>(_random.Next(), _allSamples[i]));
             var queryResult =
                 from item in tempSamples
                 orderby item.Key

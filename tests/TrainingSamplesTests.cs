@@ -80,6 +80,8 @@ namespace Tests
             foreach (double[] pass in passes)
                 Assert.Equal(new double[] { 1, 2, 3, 4, 5, 6, 7, 8 }, pass.OrderBy(v => v));
             Assert.Contains(passes.Skip(1), pass => !pass.SequenceEqual(passes[0]));
+            // So many random keys are all but sure to hold a repeat.
+            Assert.Equal(300000, Load(string.Concat(Enumerable.Repeat("1\n", 300000)), 1, 1).Cast<Sample>().Count());
         }
     }
 }
