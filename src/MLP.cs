@@ -294,6 +294,8 @@ namespace Multilayer_NN_lib
                     MaxNumber = l.NumberOfNeurons;
             bmp = new Bitmap(7 * MaxNumber, 7 * MaxNumber);
             Graphics g = Graphics.FromImage(bmp);
+            Pen pen = new Pen(Color.Black);
+            SolidBrush brush = new SolidBrush(Color.Red);
             for (int i = 0; i < _layers.Length; i++)
             {
                 for (int j = 0; j < _layers[i].NumberOfNeurons; j++)
@@ -306,12 +308,14 @@ namespace Multilayer_NN_lib
                             if (_layers[i + 1][k].isConnected(_layers[i][j]))
                             {
                                 int Y1 = 7 * MaxNumber / 2 - _layers[i + 1].NumberOfNeurons * 7 / 2 + (k * 7 + 1);
-                                g.DrawLine(new Pen(new SolidBrush(Color.Black)), new Point(i * X + X + 2, Y + 2), new Point((i + 1) * X + X + 2, Y1 + 2));
+                                g.DrawLine(pen, new Point(i * X + X + 2, Y + 2), new Point((i + 1) * X + X + 2, Y1 + 2));
                             }
                         }
-                    g.FillEllipse(new SolidBrush(Color.Red), new Rectangle(i * X + X, Y, 5, 5));
+                    g.FillEllipse(brush, new Rectangle(i * X + X, Y, 5, 5));
                 }
             }
+            pen.Dispose();
+            brush.Dispose();
             g.Dispose();
         }
     }
