@@ -10,21 +10,21 @@ namespace Multilayer_NN_lib
 
         protected Input[] _inputs;
         protected ActivationFunctionDel _activation_function_delegate;
-        protected ActivationFunctionDel _activation_function_INV_delegate;
+        protected ActivationFunctionDel _activation_function_derivative_delegate;
         protected double _learning_rate;
         protected double _y;
         protected double _v;
         protected bool _isCalculated;
         protected double _sigma_in;
 
-        public Hidden_Neuron(Layer Previous_Layer, double LearningRate, ActivationFunctionDel Activation_Function_Delegate, ActivationFunctionDel Activation_Function_INV_Delegate, Input Bias)
+        public Hidden_Neuron(Layer Previous_Layer, double LearningRate, ActivationFunctionDel Activation_Function_Delegate, ActivationFunctionDel Activation_Function_Derivative_Delegate, Input Bias)
         {
             _inputs = new Input[Previous_Layer.NumberOfNeurons + 1];
             _inputs[0] = Bias;
             for (int i = 0; i < Previous_Layer.NumberOfNeurons; i++)
                 _inputs[i + 1] = new Input(Previous_Layer[i]);
             _activation_function_delegate = Activation_Function_Delegate;
-            _activation_function_INV_delegate = Activation_Function_INV_Delegate;
+            _activation_function_derivative_delegate = Activation_Function_Derivative_Delegate;
             _learning_rate = LearningRate;
             _isCalculated = false;
         }
@@ -60,7 +60,7 @@ namespace Multilayer_NN_lib
         /// </summary>
         public virtual double RecalculateSigma()
         {
-            double sigma = _sigma_in * _activation_function_INV_delegate(_v);
+            double sigma = _sigma_in * _activation_function_derivative_delegate(_v);
             foreach (Input i in _inputs)
             {
                 // Input and bias neurons take no sigma; the exact type check also excludes

@@ -13,19 +13,19 @@ namespace Multilayer_NN_lib
             for (int i = 0; i < NumberOfNeurons; i++)
                 _neurons[i] = new Input_Neuron();
         }
-        public Layer(Layer PrevLayer, int NumberOfNeurons, ActivationFunctionDel ActivationFunctionDelegate, ActivationFunctionDel ActivationFunctionInvDelegate, double LearningRate, bool isOutputLayer)
+        public Layer(Layer PrevLayer, int NumberOfNeurons, ActivationFunctionDel ActivationFunctionDelegate, ActivationFunctionDel ActivationFunctionDerivativeDelegate, double LearningRate, bool isOutputLayer)
         {
             if (!isOutputLayer)
             {
                 _neurons = new Hidden_Neuron[NumberOfNeurons];
                 for (int i = 0; i < NumberOfNeurons; i++)
-                    _neurons[i] = new Hidden_Neuron(PrevLayer, LearningRate, ActivationFunctionDelegate, ActivationFunctionInvDelegate,new Input(new Input_Neuron(1)));
+                    _neurons[i] = new Hidden_Neuron(PrevLayer, LearningRate, ActivationFunctionDelegate, ActivationFunctionDerivativeDelegate,new Input(new Input_Neuron(1)));
             }
             else
             {
                 _neurons = new Output_Neuron[NumberOfNeurons];
                 for (int i = 0; i < NumberOfNeurons; i++)
-                    _neurons[i] = new Output_Neuron(PrevLayer, LearningRate, ActivationFunctionDelegate, ActivationFunctionInvDelegate, new Input(new Input_Neuron(1)));
+                    _neurons[i] = new Output_Neuron(PrevLayer, LearningRate, ActivationFunctionDelegate, ActivationFunctionDerivativeDelegate, new Input(new Input_Neuron(1)));
             }
         }
         public iNeuron this[int n]

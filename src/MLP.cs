@@ -28,12 +28,12 @@ namespace Multilayer_NN_lib
         /// Index 0 of the delegate and rate arrays is never read because the input layer has no
         /// activation. Every array must have at least NumberOfNeurons.Length entries.
         /// </summary>
-        public MLP(int[] NumberOfNeurons, ActivationFunctionDel[] ActivationFunctions, ActivationFunctionDel[] ActivationFunctionsInv, double[] LearningRates)
+        public MLP(int[] NumberOfNeurons, ActivationFunctionDel[] ActivationFunctions, ActivationFunctionDel[] ActivationFunctionDerivatives, double[] LearningRates)
         {
             _layers = new Layer[NumberOfNeurons.Length];
             _layers[0] = new Layer(NumberOfNeurons[0]);
             for (int i = 1; i < NumberOfNeurons.Length; i++)
-                _layers[i] = new Layer(_layers[i - 1], NumberOfNeurons[i], ActivationFunctions[i], ActivationFunctionsInv[i], LearningRates[i], i==NumberOfNeurons.Length-1?true:false);
+                _layers[i] = new Layer(_layers[i - 1], NumberOfNeurons[i], ActivationFunctions[i], ActivationFunctionDerivatives[i], LearningRates[i], i==NumberOfNeurons.Length-1?true:false);
         }
 
         public void StartOnlineTraining(int Epochs, double Threshold, TrainingSamples Training_Samples)

@@ -9,12 +9,12 @@ namespace Multilayer_NN_lib
     class Output_Neuron : Hidden_Neuron
     {
         double _desired;
-        public Output_Neuron(Layer Previous_Layer, double LearningRate, ActivationFunctionDel Activation_Function_Delegate, ActivationFunctionDel Activation_Function_INV_Delegate, Input Bias) :
-            base(Previous_Layer, LearningRate, Activation_Function_Delegate, Activation_Function_INV_Delegate, Bias) { }
+        public Output_Neuron(Layer Previous_Layer, double LearningRate, ActivationFunctionDel Activation_Function_Delegate, ActivationFunctionDel Activation_Function_Derivative_Delegate, Input Bias) :
+            base(Previous_Layer, LearningRate, Activation_Function_Delegate, Activation_Function_Derivative_Delegate, Bias) { }
         public override double RecalculateSigma()
         {
             double error = _desired - _y;
-            double sigma = error * _activation_function_INV_delegate(_v);
+            double sigma = error * _activation_function_derivative_delegate(_v);
             foreach (Input i in _inputs)
             {
                 if (typeof(Input_Neuron) != i.Input_Neuron.GetType())
