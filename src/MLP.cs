@@ -33,7 +33,7 @@ namespace Multilayer_NN_lib
             _layers = new Layer[NumberOfNeurons.Length];
             _layers[0] = new Layer(NumberOfNeurons[0]);
             for (int i = 1; i < NumberOfNeurons.Length; i++)
-                _layers[i] = new Layer(_layers[i - 1], NumberOfNeurons[i], ActivationFunctions[i], ActivationFunctionDerivatives[i], LearningRates[i], i==NumberOfNeurons.Length-1?true:false);
+                _layers[i] = new Layer(_layers[i - 1], NumberOfNeurons[i], ActivationFunctions[i], ActivationFunctionDerivatives[i], LearningRates[i], i == NumberOfNeurons.Length - 1);
         }
 
         public void StartOnlineTraining(int Epochs, double Threshold, TrainingSamples Training_Samples)
@@ -203,8 +203,7 @@ namespace Multilayer_NN_lib
                     {
                         // Assumes the output layer has as many neurons as there are desired
                         // columns.
-                        int buffer = (S.Desired[j]);
-                        ((Output_Neuron)_layers[_layers.Length - 1][j]).Desired = buffer;
+                        ((Output_Neuron)_layers[_layers.Length - 1][j]).Desired = S.Desired[j];
                     }
 
                     double Input = 0.0;
@@ -276,7 +275,7 @@ namespace Multilayer_NN_lib
                     }
                 }
                 for (j = 0; j < _layers[_layers.Length - 1].NumberOfNeurons; j++)
-                    str += ((Output_Neuron)_layers[_layers.Length - 1][j]).Get_Y()+"\t";
+                    str += _layers[_layers.Length - 1][j].Get_Y()+"\t";
                 str += "\r\n";
             } 
             File.WriteAllText(@"Output.txt",str,Encoding.ASCII);
