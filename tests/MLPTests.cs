@@ -110,11 +110,10 @@ namespace Tests
         {
             File.Delete("Output.txt");
             MLP mlp = Network(4, 3, 2);
-            lock (mlp)
-            {
-                mlp.StartOnlineTraining(1000, -1, Samples());
-                mlp.StopTraining();
-            }
+            // Stopping from the first progress event, before the first sample, so that a short
+            // run cannot finish first.
+            mlp.CalculationProgressChanged += (sender, e) => mlp.StopTraining();
+            mlp.StartOnlineTraining(1000, -1, Samples());
             WaitForEnd();
             Assert.Equal("Calculating CancelPending Cancelled", string.Join(" ", statuses));
             Assert.False(File.Exists("Output.txt"));
